@@ -3,7 +3,6 @@ using System.IO;
 using Autodesk.Revit.DB;
 using Autodesk.Revit.UI;
 using BIM.IFC.Export.UI;
-using FMEExporterUI;
 using Xunit;
 
 namespace FMEExporterUI.Tests
