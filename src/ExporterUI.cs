@@ -89,7 +89,7 @@ namespace FMEExporterUI
             // BIM.IFC.Export.UI.IFCUISettings reference the dll 
             //http://help.autodesk.com/view/RVT/2017/ENU/?guid=Revit_API_Revit_API_Developers_Guide_IFC_Export_IFC_Export_Overview_html 
 
-            exportOptions.FileVersion = IFCVersion.IFCBCA;
+            exportOptions.FileVersion = IFCVersion.IFCCOBIE;
             // Level 2 asks for second-level space boundaries; the other settings below are passed
             // as named string options.
             exportOptions.SpaceBoundaryLevel = 2;

@@ -85,7 +85,7 @@ namespace BIM.IFC.Export.UI
         public void AddBuiltInConfigurations()
         {
             Add(new IFCExportConfiguration("IFC2x3 Coordination View", IFCVersion.IFC2x3, false));
-            Add(new IFCExportConfiguration("IFC2x3 GSA Concept Design BIM 2010", IFCVersion.IFCBCA, false));
+            Add(new IFCExportConfiguration("IFC2x3 GSA Concept Design BIM 2010", IFCVersion.IFCCOBIE, false));
             Add(new IFCExportConfiguration("IFC4 Reference View", IFCVersion.IFC4, false));
         }
 

@@ -32,7 +32,7 @@ namespace Autodesk.Revit.DB
     public enum IFCVersion
     {
         IFC2x3,
-        IFCBCA,
+        IFCCOBIE,
         IFC4
     }
 

@@ -22,7 +22,7 @@ namespace FMEExporterUI.Tests
 
             string[] lines = File.ReadAllLines(Path.Combine(folder, "Tower.ifc"));
             Assert.Contains("Title=Tower.rvt", lines);
-            Assert.Contains("FileVersion=IFCBCA", lines);
+            Assert.Contains("FileVersion=IFCCOBIE", lines);
             Assert.Contains("SpaceBoundaryLevel=2", lines);
             Assert.Contains("ConfigName=IFC2x3 GSA Concept Design BIM 2010", lines);
             Assert.Contains("FileType=Ifc", lines);
