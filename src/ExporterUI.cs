@@ -228,11 +228,17 @@ namespace FMEExporterUI
             failureHandlingOptions.SetClearAfterRollback(false);
             transaction.SetFailureHandlingOptions(failureHandlingOptions);
 
-            bool exportSuccessful = document.Export(outputDir, ifcFileName, exportOptions);
-
-            // Roll back the transaction - changes to the document are not required.
-            // This is important for UI implementations to avoid prompting the user to save the document.
-            transaction.RollBack();
+            bool exportSuccessful;
+            try
+            {
+                exportSuccessful = document.Export(outputDir, ifcFileName, exportOptions);
+            }
+            finally
+            {
+                // Roll back the transaction - changes to the document are not required.
+                // This is important for UI implementations to avoid prompting the user to save the document.
+                transaction.RollBack();
+            }
             // The rollback runs before this check, so a failed export still leaves the document
             // unchanged; the exception is raised only after the transaction is closed.
             if (!exportSuccessful)
