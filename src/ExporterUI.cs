@@ -238,6 +238,7 @@ namespace FMEExporterUI
                 // Roll back the transaction - changes to the document are not required.
                 // This is important for UI implementations to avoid prompting the user to save the document.
                 transaction.RollBack();
+                transaction.Dispose();
             }
             // The rollback runs before this check, so a failed export still leaves the document
             // unchanged; the exception is raised only after the transaction is closed.

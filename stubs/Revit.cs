@@ -117,9 +117,9 @@ namespace Autodesk.Revit.DB
     }
 
     /// <summary>
-    /// A transaction on a document; the document is modifiable from Start to RollBack.
+    /// A transaction on a document; the document is modifiable from Start to RollBack or Dispose.
     /// </summary>
-    public class Transaction
+    public class Transaction : System.IDisposable
     {
         private readonly Document document;
         private FailureHandlingOptions failureHandlingOptions = new FailureHandlingOptions();
@@ -135,6 +135,11 @@ namespace Autodesk.Revit.DB
         }
 
         public void RollBack()
+        {
+            document.transactionOpen = false;
+        }
+
+        public void Dispose()
         {
             document.transactionOpen = false;
         }
