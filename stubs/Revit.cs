@@ -141,7 +141,7 @@ namespace Autodesk.Revit.DB
 
         public void Dispose()
         {
-            document.transactionOpen = false;
+            RollBack();
         }
 
         public FailureHandlingOptions GetFailureHandlingOptions()
